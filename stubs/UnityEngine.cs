@@ -15,6 +15,7 @@ namespace UnityEngine
 	{
 		public const double dt = 0.02;
 		public static double time;
+		// Scene builders by index: 0 the menu, up to 32, the highest that StartLevel can load (level 26 of chapter 4).
 		public static readonly Action[] scenes = new Action[33];
 		internal static int next = -1;
 		internal static readonly List<GameObject> objects = new List<GameObject>();
