@@ -29,9 +29,10 @@ public class AdmobAdListener : MonoBehaviour
 	{
 		// Unity's bool conversion treats a destroyed object as false. A second copy destroys
 		// itself, so only the first listener persists across scene loads.
-		if ((bool)_GamePromoManager)
+		if ((bool)_GamePromoManager && _GamePromoManager != this)
 		{
 			DestroyImmediate(gameObject);
+			return;
 		}
 		else
 		{
@@ -191,10 +192,12 @@ public class AdmobAdListener : MonoBehaviour
 		pjson.id = jsonvale["ID"].ToString();
 		pjson.but_title = new ArrayList();
 		pjson.but_image = new ArrayList();
+		promoData.PlayLink.Clear();
+		promoData.ImgLink.Clear();
 		for (int i = 0; i < jsonvale["buttons"].Count; i++)
 		{
-			// Titles and images are appended in step, so one index pairs them. The lists are never
-			// cleared, so each download adds to the entries already held.
+			// Titles and images are appended in step, so one index pairs them. Each download
+			// replaces the entries held before.
 			promoData.PlayLink.Add(jsonvale["buttons"][i]["title"].ToString());
 			promoData.ImgLink.Add(jsonvale["buttons"][i]["image"].ToString());
 			pjson.but_title.Add(jsonvale["buttons"][i]["title"].ToString());

@@ -101,6 +101,10 @@ public class DrawLine2D : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 		}
 		myLine.useWorldSpace = false;
+		Pencil.gameObject.SetActive(false);
+		FirstPress = false;
+		lastVertex = Vector3.zero;
+		newVertex = Vector3.zero;
 		if (!usePhysics)
 		{
 			yield break;
@@ -120,10 +124,6 @@ public class DrawLine2D : MonoBehaviour
 		PolygonCollider2D myCollider = myLine.gameObject.AddComponent<PolygonCollider2D>();
 		myCollider.points = f.ToArray();
 		myCollider.gameObject.AddComponent<Rigidbody2D>();
-		Pencil.gameObject.SetActive(false);
-		FirstPress = false;
-		lastVertex = Vector3.zero;
-		newVertex = Vector3.zero;
 		// Only the first finished stroke starts the countdown and lets the cubes drop.
 		if (!MissionManagement.DropCubes)
 		{
