@@ -10,10 +10,10 @@ public class AdmobAdListener : MonoBehaviour
 	public static AdmobAdListener _GamePromoManager;
 	[HideInInspector]
 	public PromoData promoData;
-	private JsonData jsonvale;
+	private JsonData jsonValue;
 	private int index;
 	private bool AdLoaded;
-	private bool shoad = true;
+	private bool showAd = true;
 	private WWW wwwtex;
 	public Texture buttonClose;
 	public Texture buttonPlay;
@@ -176,7 +176,7 @@ public class AdmobAdListener : MonoBehaviour
 		// On failure nothing is parsed, and AdLoaded keeps its previous value.
 		if (www.error == null)
 		{
-			Processjson(www.text);
+			ProcessJson(www.text);
 		}
 		else
 		{
@@ -184,24 +184,24 @@ public class AdmobAdListener : MonoBehaviour
 		}
 	}
 
-	private void Processjson(string jsonString)
+	private void ProcessJson(string jsonString)
 	{
-		jsonvale = JsonMapper.ToObject(jsonString);
+		jsonValue = JsonMapper.ToObject(jsonString);
 		parseJSON pjson = new parseJSON();
-		pjson.title = jsonvale["title"].ToString();
-		pjson.id = jsonvale["ID"].ToString();
+		pjson.title = jsonValue["title"].ToString();
+		pjson.id = jsonValue["ID"].ToString();
 		pjson.but_title = new ArrayList();
 		pjson.but_image = new ArrayList();
 		promoData.PlayLink.Clear();
 		promoData.ImgLink.Clear();
-		for (int i = 0; i < jsonvale["buttons"].Count; i++)
+		for (int i = 0; i < jsonValue["buttons"].Count; i++)
 		{
 			// Titles and images are appended in step, so one index pairs them. Each download
 			// replaces the entries held before.
-			promoData.PlayLink.Add(jsonvale["buttons"][i]["title"].ToString());
-			promoData.ImgLink.Add(jsonvale["buttons"][i]["image"].ToString());
-			pjson.but_title.Add(jsonvale["buttons"][i]["title"].ToString());
-			pjson.but_image.Add(jsonvale["buttons"][i]["image"].ToString());
+			promoData.PlayLink.Add(jsonValue["buttons"][i]["title"].ToString());
+			promoData.ImgLink.Add(jsonValue["buttons"][i]["image"].ToString());
+			pjson.but_title.Add(jsonValue["buttons"][i]["title"].ToString());
+			pjson.but_image.Add(jsonValue["buttons"][i]["image"].ToString());
 		}
 		StartCoroutine(LoadAd());
 	}
@@ -210,7 +210,7 @@ public class AdmobAdListener : MonoBehaviour
 	{
 		// The int overload of Random.Range excludes its maximum, so with 4 buttons the index is 0
 		// to 3. PlayLink and ImgLink share this index.
-		index = Random.Range(0, jsonvale["buttons"].Count);
+		index = Random.Range(0, jsonValue["buttons"].Count);
 		wwwtex = new WWW(promoData.ImgLink[index].ToString());
 		yield return wwwtex;
 		if (wwwtex.texture != null)
@@ -230,7 +230,7 @@ public class AdmobAdListener : MonoBehaviour
 	{
 		// The image is stretched over the whole screen with a full-screen button on top, so any
 		// tap opens the link for the entry on show.
-		if (AdLoaded && shoad)
+		if (AdLoaded && showAd)
 		{
 			GUI.DrawTexture(new Rect(0f, 0f, Screen.width, Screen.height), wwwtex.texture, ScaleMode.StretchToFill, true, 1f);
 			if (GUI.Button(new Rect(0f, 0f, Screen.width, Screen.height), buttonPlay))
@@ -254,7 +254,7 @@ public class AdmobAdListener : MonoBehaviour
 
 	public void ShowPromoAdvertisement()
 	{
-		shoad = true;
+		showAd = true;
 	}
 
 	/// <summary>
@@ -263,7 +263,7 @@ public class AdmobAdListener : MonoBehaviour
 	/// </summary>
 	public void OnAdClose()
 	{
-		shoad = false;
+		showAd = false;
 		StartCoroutine(Start());
 	}
 }
