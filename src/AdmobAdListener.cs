@@ -29,7 +29,7 @@ public class AdmobAdListener : MonoBehaviour
 	{
 		// Unity's bool conversion treats a destroyed object as false. A second copy destroys
 		// itself, so only the first listener persists across scene loads.
-		if ((bool)_GamePromoManager && _GamePromoManager != this)
+		if (_GamePromoManager && _GamePromoManager != this)
 		{
 			DestroyImmediate(gameObject);
 			return;
@@ -170,8 +170,7 @@ public class AdmobAdListener : MonoBehaviour
 
 	private IEnumerator Start()
 	{
-		string ad = "https://promo.example/PortraitPromot.json";
-		WWW www = new WWW(ad);
+		WWW www = new WWW("https://promo.example/PortraitPromot.json");
 		yield return www;
 		// On failure nothing is parsed, and AdLoaded keeps its previous value.
 		if (www.error == null)
@@ -211,7 +210,7 @@ public class AdmobAdListener : MonoBehaviour
 		// The int overload of Random.Range excludes its maximum, so with 4 buttons the index is 0
 		// to 3. PlayLink and ImgLink share this index.
 		index = Random.Range(0, jsonValue["buttons"].Count);
-		wwwtex = new WWW(promoData.ImgLink[index].ToString());
+		wwwtex = new WWW(promoData.ImgLink[index]);
 		yield return wwwtex;
 		if (wwwtex.texture != null)
 		{

@@ -39,7 +39,7 @@ public class DrawLine2D : MonoBehaviour
 			if (timeLeft < 4 && timeLeft >= 0)
 			{
 				TimeText.transform.parent.gameObject.SetActive(true);
-				TimeText.text = string.Empty + timeLeft;
+				TimeText.text = timeLeft.ToString();
 			}
 			if (timeLeft == 0)
 			{
@@ -71,7 +71,7 @@ public class DrawLine2D : MonoBehaviour
 
 	private IEnumerator draw()
 	{
-		Pencil.gameObject.SetActive(true);
+		Pencil.SetActive(true);
 		LineRenderer myLine = new GameObject().AddComponent<LineRenderer>();
 		myLine.transform.SetParent(transform);
 		myLine.startWidth = 0.1f;
@@ -101,7 +101,7 @@ public class DrawLine2D : MonoBehaviour
 			yield return new WaitForEndOfFrame();
 		}
 		myLine.useWorldSpace = false;
-		Pencil.gameObject.SetActive(false);
+		Pencil.SetActive(false);
 		FirstPress = false;
 		lastVertex = Vector3.zero;
 		newVertex = Vector3.zero;

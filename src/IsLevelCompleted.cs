@@ -55,7 +55,7 @@ public class IsLevelCompleted : MonoBehaviour
 
 	private void OnTriggerEnter2D(Collider2D other)
 	{
-		if (!(other.tag == "IceCubes"))
+		if (other.tag != "IceCubes")
 		{
 			return;
 		}
@@ -108,8 +108,7 @@ public class IsLevelCompleted : MonoBehaviour
 		{
 			Emoji.sprite = WonderEmojy;
 			GetComponent<Rigidbody2D>().gravityScale = 1f;
-			Rigidbody2D[] rbies = Rbies;
-			foreach (Rigidbody2D rigidbody2D in rbies)
+			foreach (Rigidbody2D rigidbody2D in Rbies)
 			{
 				rigidbody2D.gravityScale = 1f;
 			}
