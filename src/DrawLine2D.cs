@@ -109,20 +109,20 @@ public class DrawLine2D : MonoBehaviour
 		{
 			yield break;
 		}
-		List<Vector2> f = new List<Vector2>();
+		List<Vector2> points = new List<Vector2>();
 		for (int i = 0; i < vertices.Count; i++)
 		{
-			f.Add(new Vector2(vertices[i].x, vertices[i].y));
+			points.Add(new Vector2(vertices[i].x, vertices[i].y));
 		}
 		// The outline runs forward along the stroke and back along a copy raised by
 		// colliderThickness. The loop stops before index 0 because the polygon closes on its own.
 		// For example, 3 vertices give 5 points.
 		for (int j = vertices.Count - 1; j > 0; j--)
 		{
-			f.Add(new Vector2(vertices[j].x, vertices[j].y + colliderThickness));
+			points.Add(new Vector2(vertices[j].x, vertices[j].y + colliderThickness));
 		}
 		PolygonCollider2D myCollider = myLine.gameObject.AddComponent<PolygonCollider2D>();
-		myCollider.points = f.ToArray();
+		myCollider.points = points.ToArray();
 		myCollider.gameObject.AddComponent<Rigidbody2D>();
 		// Only the first finished stroke starts the countdown and lets the cubes drop.
 		if (!MissionManagement.DropCubes)

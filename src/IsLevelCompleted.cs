@@ -76,12 +76,12 @@ public class IsLevelCompleted : MonoBehaviour
 			LevelCompleted = true;
 			LevelText.SetActive(false);
 			Invoke("DelayComplete", 1.5f);
-			int num = PlayerPrefs.GetInt("ChapterNo", 1);
+			int chapterNo = PlayerPrefs.GetInt("ChapterNo", 1);
 			// The unlock count rises only when the finished level is the highest one unlocked, so
 			// replaying an earlier level unlocks nothing new.
-			if (PlayerPrefs.GetInt("LevelNo", 1) == PlayerPrefs.GetInt("NoOfLevelsUnlocked" + num, 1))
+			if (PlayerPrefs.GetInt("LevelNo", 1) == PlayerPrefs.GetInt("NoOfLevelsUnlocked" + chapterNo, 1))
 			{
-				PlayerPrefs.SetInt("NoOfLevelsUnlocked" + num, PlayerPrefs.GetInt("LevelNo", 1) + 1);
+				PlayerPrefs.SetInt("NoOfLevelsUnlocked" + chapterNo, PlayerPrefs.GetInt("LevelNo", 1) + 1);
 			}
 			PlayerPrefs.SetInt("LevelNo", PlayerPrefs.GetInt("LevelNo", 1) + 1);
 		}
