@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class PromoData
 {
     /// <summary>
-    /// PlayLink and ImgLink are separate lists, presumably paired by index.
+    /// PlayLink and ImgLink are separate lists, paired by index.
     /// </summary>
     public List<string> PlayLink = new List<string>();
     public List<string> ImgLink = new List<string>();
